@@ -596,12 +596,8 @@ namespace ZalbeZo
                 var msg = new ConfirmacionMsgWindow(
                     mensaje: mensaje,
                     titulo: titulo,
-                    textoSi: textoSi,
-                    textoNo: textoNo,
-                    backdropMode: 0,
-                    mostrarCheck: false,
-                    forceOnTop: false,
-                    hacerBeep: true
+                    textoBotonPrimario: textoSi,
+                    textoBotonSecundario: textoNo
                 )
                 {
                     Owner = this

@@ -17,7 +17,7 @@ public static class OperacionOkHelper
         {
             Owner = owner 
         };
-        var result = window.ShowDialog();
-        return window.FueAceptado && result == true;
+        window.ShowDialog();
+        return window.FueAceptado;
     }
 }

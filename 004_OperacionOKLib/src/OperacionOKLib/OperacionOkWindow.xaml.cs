@@ -50,6 +50,7 @@ public partial class OperacionOkWindow : Window
 
     private void Iniciar()
     {
+        HeaderOk.Title = TituloTexto;
         string cuentaRegresiva = "\n💬 " + MensajeTexto;
 
         MensajeText.Text = cuentaRegresiva;

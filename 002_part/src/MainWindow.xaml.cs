@@ -25,9 +25,9 @@ namespace ZalbeZo
     {
         private bool _descargando = false;
 
-        private const string UrlServidor = @"http://203.0.113.10/descargas/CDDraroTra%20NV.exe";
-        private const string UrlTerminal = @"http://203.0.113.10/descargas/CDDraroTra%20NV%20terminal.exe";
-        private const string UrlCfdi = @"http://203.0.113.10/descargas/CDDraroTraNV-cfdi.exe";
+        private const string UrlServidor = @"https://203.0.113.10/descargas/CDDraroTra%20NV.exe";
+        private const string UrlTerminal = @"https://203.0.113.10/descargas/CDDraroTra%20NV%20terminal.exe";
+        private const string UrlCfdi = @"https://203.0.113.10/descargas/CDDraroTraNV-cfdi.exe";
         private const int PUERTO_SERVIDOR_DRAROTRA = 5005;
 
         private const int KILL_TRIES = 3;     // ✅ Intentos de matar proceso

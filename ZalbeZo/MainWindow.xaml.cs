@@ -1,5 +1,5 @@
 using ConfirmacionMsgLib;
-using AlertaFlashLib; // ✅ NUEVO: Flash centrado arriba
+using AlertaFlashLib; // ✅ Flash centrado arriba
 using OperacionOkLib;
 
 using System;
@@ -222,7 +222,7 @@ namespace ZalbeZo
         {
             try
             {
-                for (int intento = 1; intento <= 3; intento++)
+                for (int intento = 1; intento <= KILL_TRIES; intento++)
                 {
                     var pids = GetListeningPids(port).ToList();
                     if (pids.Count == 0) return;

@@ -51,9 +51,7 @@ public partial class OperacionOkWindow : Window
     private void Iniciar()
     {
         HeaderOk.Title = TituloTexto;
-        string cuentaRegresiva = "\n💬 " + MensajeTexto;
-
-        MensajeText.Text = cuentaRegresiva;
+        MensajeText.Text = "\n💬 " + MensajeTexto;
     }
     
     private void IniciarAutoCierre()
@@ -90,11 +88,6 @@ public partial class OperacionOkWindow : Window
 
         FueAceptado = true;
         Close();
-    }
-
-    protected override void OnClosed(EventArgs e)
-    {
-        base.OnClosed(e);
     }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Interoperability", "CA1416:Validate platform compatibility", Justification = "<Pendiente>")]

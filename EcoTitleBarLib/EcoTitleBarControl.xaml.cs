@@ -11,14 +11,7 @@ namespace EcoTitleBarLib
 
         public EcoTitleBarControl()
         {
-            try
-            {
-                InitializeComponent();
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            InitializeComponent();
         }
 
         public static readonly DependencyProperty TitleProperty =
